@@ -25,7 +25,11 @@ namespace Brivodex.Tests {
       public static IDataTable Load( Project project, string text ) {
          string fileName = Path.GetTempFileName();
          File.WriteAllText( fileName, text );
-         return ( IDataTable )project.Create( Loader( project, fileName ) ).GetOutput( "Dataset" );
+         try {
+            return ( IDataTable )project.Create( Loader( project, fileName ) ).GetOutput( "Dataset" );
+         } finally {
+            File.Delete( fileName );
+         }
       }
 
       /// <summary>A capsule whose outputs "Training dataset" and "Test dataset" are the tables.</summary>
