@@ -32,8 +32,8 @@ namespace InTreesPrg
         // Ticks are divided by 10000 to get whole milliseconds before the cast, so 12,345,678
         // ticks print as 1.234 s.
         Console.WriteLine("  Time consumed (proc/real): {0} s / {1} s",
-                          (double) ((stop_proc.Ticks-start_proc.Ticks)/10000)/1000,
-                          (double) (((TimeSpan) (stop_time-start_time)).Ticks/10000)/1000);
+                          (double) ((stop_proc.Ticks-start_proc.Ticks)/TimeSpan.TicksPerMillisecond)/1000,
+                          (double) ((stop_time-start_time).Ticks/TimeSpan.TicksPerMillisecond)/1000);
 
       }
       catch (Exception exception) 
