@@ -8,7 +8,6 @@
  */
 using System;
 using System.Collections.Generic;
-using System.Collections;
 using Brivodex;
 using Brivodex.Query;
 using Brivodex.InTrees;
@@ -44,11 +43,9 @@ namespace InTreesPrg
       /// </summary>
       public static void MultiTreeTest_CV(Project project)
       {
-        IDictionary environment = Environment.GetEnvironmentVariables(System.EnvironmentVariableTarget.User);
-
         ConfigBase dataLoaderConfig = project.GetConfiguration("GM data loader");
-        DataLoaderConfig DataLoaderConfig = (DataLoaderConfig) (dataLoaderConfig.Configuration);
-        DataLoaderConfig.InputFileName = dataPath + "iris.dat";
+        DataLoaderConfig loaderConfig = (DataLoaderConfig) (dataLoaderConfig.Configuration);
+        loaderConfig.InputFileName = dataPath + "iris.dat";
 
         Capsule dataset = project.Create(dataLoaderConfig);
 
@@ -60,8 +57,6 @@ namespace InTreesPrg
 
         ConfigBase[] intreeConfigList = new ConfigBase[8];
         InTreeConfig[] intreeConfig = new InTreeConfig[8];
-        Pruning2Config[] pruning2Config = new Pruning2Config[8];
-        ConfigBase[] treeConfigList = new ConfigBase[8];
 
         // i is the slot being filled. Each block fetches an "INTREE" configuration, sets its
         // generator, selector, stopping rule, target selector and pruning mode, and binds its
@@ -171,8 +166,8 @@ namespace InTreesPrg
       /// </summary>
       public static void TreeTest_CV(Project project) {
         ConfigBase dataLoaderConfig = project.GetConfiguration("GM data loader");
-        DataLoaderConfig DataLoaderConfig = (DataLoaderConfig) (dataLoaderConfig.Configuration);
-        DataLoaderConfig.InputFileName = dataPath + 
+        DataLoaderConfig loaderConfig = (DataLoaderConfig) (dataLoaderConfig.Configuration);
+        loaderConfig.InputFileName = dataPath + 
                                               "mushroom.dat";
 
         Capsule dataset = project.Create(dataLoaderConfig);
