@@ -19,7 +19,7 @@ namespace Brivodex {
 
       public void Configure( ConfigBuilder confBuilder ) {
          confBuilder.DeclareInput( "Dataset", new Type[] { typeof( IDataTable ) } );
-         confBuilder.DeclareOutput( "Distribution Board", ( string )null, typeof( IDistributionBoard ) );
+         confBuilder.DeclareOutput( "Distribution Board", null, typeof( IDistributionBoard ) );
       }
 
       public object Clone() {

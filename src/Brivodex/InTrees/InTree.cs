@@ -106,7 +106,7 @@ namespace Brivodex.InTrees {
          confBuilder.DeclareInput( "Dataset", new System.Type[] { typeof( IDataTable ), typeof( ITargets ) } );
 
          // Outputs
-         confBuilder.DeclareOutput( "Classifier", ( string )null, typeof( IClassifier ) );
+         confBuilder.DeclareOutput( "Classifier", null, typeof( IClassifier ) );
       }
 
       /// <summary>
@@ -319,25 +319,16 @@ namespace Brivodex.InTrees {
           IOneFeatureDataBuilder builder = targets.CopyStructure( dataSetToClassify.InstanceCount );
 
           // Traverse the tree for each instance
-          IVectorEnumerator targetEnum = targets.FeatureEnumerator();
-          // The target enumerator is only positioned; the training targets supply the output
-          // structure.
-          targetEnum.GoToInstance( 0 );
-
-          IVectorEnumerator instanceEnumToClassify = (IVectorEnumerator)dataSetToClassify.InstanceEnumerator();
-          IVectorEnumerator instanceEnumTrainTable = (IVectorEnumerator)dataTable.InstanceEnumerator();
-          float[] vectorToClassify = instanceEnumToClassify.Vector;
-          float[] vectorTrainTable = instanceEnumTrainTable.Vector;
-          float[] vectorTarget = targetEnum.Vector;
+          IVectorEnumerator instanceEnumToClassify = dataSetToClassify.InstanceEnumerator();
 
           for (int i = 0; i < dataSetToClassify.InstanceCount; i++) {
               instanceEnumToClassify.GoToInstance(i); // set enum to required instance
 
               DTNode returnedTargetNode = decisionTree.TreeWalking(instanceEnumToClassify.Vector, instanceEnumToClassify.Missing);
               if (returnedTargetNode.IsLeaf)
-                  builder.AddValue((float)returnedTargetNode.Target);
+                  builder.AddValue(returnedTargetNode.Target);
               else
-                  builder.AddValue((float)decisionTree.Root.Data.Target);
+                  builder.AddValue(decisionTree.Root.Data.Target);
           }
 
           return (IOneFeatureData)builder.Build();

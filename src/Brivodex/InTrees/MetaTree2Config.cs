@@ -20,8 +20,7 @@ namespace Brivodex.InTrees {
       }
 
       public object Clone() {
-         MetaTree2Config cfg = new MetaTree2Config();
-         return cfg;
+         return new MetaTree2Config();
       }
    }
 }

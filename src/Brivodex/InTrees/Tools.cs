@@ -43,7 +43,7 @@ namespace Brivodex.InTrees {
             throw new ExceptionChochlik();
          }
 
-         IVectorEnumerator targetsEnum = (IVectorEnumerator)targets.FeatureEnumerator();
+         IVectorEnumerator targetsEnum = targets.FeatureEnumerator();
          float[] vectorTargets = targetsEnum.Vector;
          // Positions the enumerator on instance 0 before reading its vector of targets.
          targetsEnum.GoToInstance(0); // inicijalizuje se da vektor targetsEnum pokazuje na prvu instancu (nulta)
@@ -137,12 +137,11 @@ namespace Brivodex.InTrees {
       /// <returns>Returns the entropy.</returns>
       public static double Entropy( double[] d ) {
          double entropy = 0;
-         foreach (double i in d) {
-            double iTemp = (double)i;
+         foreach (double probability in d) {
             // Zero probabilities are skipped, taking 0·log 0 as 0; probabilities 0.5 and 0.5 give
             // entropy 1.
-            if (iTemp > 0)
-               entropy += -iTemp * Math.Log( iTemp, 2.0 ); // Maybe in the future, we'd like to change the logarithm base.
+            if (probability > 0)
+               entropy += -probability * Math.Log( probability, 2.0 ); // Maybe in the future, we'd like to change the logarithm base.
          }
          return entropy;
       }

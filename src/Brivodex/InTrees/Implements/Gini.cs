@@ -80,7 +80,7 @@ namespace Brivodex.InTrees.Implements {
          if ( dataTable.InstanceCount > 0 ) {
              IOneFeatureData targets = ((ITargets)dataTable).Targets;
              int[] counts = targets.FeatureStatistics.counts;
-             int nrOfAllInstances = ((IDataSet)targets).InstanceCount;
+             int nrOfAllInstances = targets.InstanceCount;
              dataTableGini = 0;
              foreach (int numberOfInstancesWithOneClass in counts) {
                 // Gini is one minus the sum of squared class shares; counts 3 and 1 give 1 -
