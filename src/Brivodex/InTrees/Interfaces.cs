@@ -56,8 +56,8 @@ namespace Brivodex.InTrees {
       }
    }
 
-   public class ExceptionChochlik : Exception {
-      public ExceptionChochlik() : base( "The data holds no target information" ) {
+   public class ExceptionMissingTargetsInfo : Exception {
+      public ExceptionMissingTargetsInfo() : base( "The data holds no target information" ) {
       }
    }
 }

@@ -40,7 +40,7 @@ namespace Brivodex.InTrees {
 
          // -> If the dataTable does not have its features set, an appropriate exception should be thrown.
          if (targetsInfo == null) {
-            throw new ExceptionChochlik();
+            throw new ExceptionMissingTargetsInfo();
          }
 
          IVectorEnumerator targetsEnum = targets.FeatureEnumerator();
