@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Brivodex.InTrees.Implements {
    public class Gini : INodeTestSelector, IBrivodex {
       /// <summary>
-      /// Method finds the best node test in the "nodQests" list parameter, and returns it.
+      /// Method finds the best node test in the "nodeTests" list parameter, and returns it.
       /// </summary>
       /// <param name="nodeTests">A list of tests among which the best one is determined.</param>
       /// <param name="dataTable">A portion of the dataTable instance (training dataset) that is used in the current node.</param>
